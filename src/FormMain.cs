@@ -139,6 +139,87 @@ namespace MgrPlusPlugin
 		
 		}
 
+		private bool GetConfig()
+		{
+			// The account's own file comes first, then the default one in the plugin folder.
+			string cfgFile = cfgFilePath + msgEmailAdd + "\\count_detector.xml";
+			if (!File.Exists(cfgFile))
+				cfgFile = cfgFilePath + "count_detector.xml";
+			if (!File.Exists(cfgFile) && !CreateConfig())
+				return false;
+
+			try
+			{
+				XmlDoc.Load(cfgFile);
+				XmlNodeList nodeList = XmlDoc.SelectNodes("/count_detector/config/item");
+
+				// Read the layouts written by SetConfig and CreateConfig
+				string sDate = "", sTime = "";
+				foreach (XmlElement SubNode in nodeList)
+				{
+					string attrValue = SubNode.Attributes.GetNamedItem("value").Value;
+					switch(SubNode.Attributes.GetNamedItem("name").Value)
+					{
+						case "EventDate":
+							sDate = attrValue;
+							break;
+
+						case "EventTime":
+							sTime = attrValue;
+							break;
+
+						case "DisplayName":
+							cfgData.DisplayName = attrValue;
+							break;
+
+						case "Counter":
+							cfgData.Counter = Boolean.Parse(attrValue);
+							break;
+
+						case "Personal":
+							cfgData.Personal = Boolean.Parse(attrValue);
+							break;
+
+						case "Interval":
+							cfgData.Interval = Int32.Parse(attrValue);
+							break;
+
+						case "Timer":
+							cfgData.Timer = Boolean.Parse(attrValue);
+							break;
+					}
+				}
+				string[] aEvent = (sDate + " " + sTime).Split(' ');
+				cfgData.EventDate = new DateTime(Int32.Parse(aEvent[0]), Int32.Parse(aEvent[1]), Int32.Parse(aEvent[2]),
+					Int32.Parse(aEvent[3]), Int32.Parse(aEvent[4]), Int32.Parse(aEvent[5]));
+
+				// Show the values, so that SetConfig reads them back
+				PickerCalendar.Value = cfgData.EventDate;
+				PickerTime.Value = cfgData.EventDate;
+				txtDisplayName.Text = cfgData.DisplayName;
+				chkCountEnabled.Checked = cfgData.Counter;
+				// Loading the settings must not clear a personal message, as unticking does.
+				chkPMEnabled.CheckedChanged -= new System.EventHandler(chkPMEnabled_CheckedChanged);
+				chkPMEnabled.Checked = cfgData.Personal;
+				chkPMEnabled.CheckedChanged += new System.EventHandler(chkPMEnabled_CheckedChanged);
+				numInterval.Value = cfgData.Interval;
+				chkTimerEnabled.Checked = cfgData.Timer;
+
+				// The interval is in seconds
+				timer.Interval = cfgData.Interval * 1000;
+				timer.Enabled = cfgData.Timer;
+
+				DateLeft = GetDateDiff(DateTime.Now, cfgData.EventDate);
+				lvGameRefresh();
+				return true;
+			}
+			catch (Exception ex)
+			{
+				System.Windows.Forms.MessageBox.Show("Error: " + ex.Message);
+				return false;
+			}
+		}
+
 		private bool CreateConfig()
 		{
 		DialogResult buttonPressed =  System.Windows.Forms.MessageBox.Show(this, "Cannot find config file. Try to create one?", "Config File Not Found.", MessageBoxButtons.YesNo , MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, MessageBoxOptions.RightAlign);
@@ -892,7 +973,7 @@ namespace MgrPlusPlugin
 		void BtnOkClick(object sender, EventArgs e)
 		{
 			SetConfig();
-			timer.Interval = cfgData.Interval;
+			timer.Interval = cfgData.Interval * 1000;
 			if (cfgData.Counter) SetNewDisplayName();
 			if (cfgData.Personal) CheckProcess();
 
