@@ -538,7 +538,7 @@ namespace MgrPlusPlugin
 
 			
 			// Set path where config files are saved
-			RegistryKey tkey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Patchou\MsgPlus2");
+			RegistryKey tkey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Patchou\MsgPlus2");
 			String PluginDir = (String)tkey.GetValue("PluginDir");
 			cfgFilePath = PluginDir + "\\Count Detector\\";
 			tkey.Close();
@@ -1031,8 +1031,10 @@ namespace MgrPlusPlugin
 			if (!chkPMEnabled.Checked)
 			{
 				IsPerMsgChanged = false;
-				// Turning the detector off clears the message at once and resets the flag, so
-				// Clean and CheckProcess do not clear it again.
+				PerMsgName = "";
+				// Turning the detector off clears the message at once and resets the flag and the
+				// last program, so Clean and CheckProcess do not clear it again and turning it on
+				// sets it again.
 				cdFnc.SetPersonalMessage("", "");
 			}
 		}

@@ -66,7 +66,6 @@ namespace MgrPlusPlugin
 			// cbData counts bytes, and .NET strings hold two bytes per character. For example, 20
 			// characters give 40 bytes.
 			this.MsgData.cbData = sData.Length * 2;
-			handle.Free();
 			IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(this.MsgData));
 			Marshal.StructureToPtr(this.MsgData, ptr, true);
 			do
@@ -78,6 +77,7 @@ namespace MgrPlusPlugin
 					SendMessageEx(window, WM_COPYDATA, 0, ptr);
 			} while (window != 0);
 			Marshal.FreeHGlobal(ptr);
+			handle.Free();
 		}
 
 		/// <summary>
