@@ -34,7 +34,7 @@ namespace MgrPlusPlugin
 			int msgPtr = cd_functions.RegisterWindowMessage("MessengerPlus_SetName");
 			// Messages go to HWND_BROADCAST, so every top-level window receives them. A zero
 			// result is reported as failure.
-			int ret = cd_functions.SendMessage(65535, msgPtr, handle.AddrOfPinnedObject(), 1);
+			int ret = cd_functions.SendMessage(HWND_BROADCAST, msgPtr, handle.AddrOfPinnedObject(), 1);
 			handle.Free();
 			if (ret == 0)
 			{
