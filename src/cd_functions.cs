@@ -31,10 +31,10 @@ namespace MgrPlusPlugin
 			GCHandle handle = GCHandle.Alloc(sName, GCHandleType.Pinned);
 			// The same string yields the same message id in every process, so the messenger host
 			// recognises it.
-			int msgPtr = cd_functions.RegisterWindowMessage("MessengerPlus_SetName");
+			int msgId = cd_functions.RegisterWindowMessage("MessengerPlus_SetName");
 			// Messages go to HWND_BROADCAST, so every top-level window receives them. A zero
 			// result is reported as failure.
-			int ret = cd_functions.SendMessage(HWND_BROADCAST, msgPtr, handle.AddrOfPinnedObject(), 1);
+			int ret = cd_functions.SendMessage(HWND_BROADCAST, msgId, handle.AddrOfPinnedObject(), 1);
 			handle.Free();
 			if (ret == 0)
 			{
