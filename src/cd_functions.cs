@@ -24,17 +24,17 @@ namespace MgrPlusPlugin
 
 		private const short WM_COPYDATA = 74;
 
-		private cd_functions.MSNData MsgData;
+		private MSNData MsgData;
 
 		public bool SetNewName(String sName)
 		{
 			GCHandle handle = GCHandle.Alloc(sName, GCHandleType.Pinned);
 			// The same string yields the same message id in every process, so the messenger host
 			// recognises it.
-			int msgId = cd_functions.RegisterWindowMessage("MessengerPlus_SetName");
+			int msgId = RegisterWindowMessage("MessengerPlus_SetName");
 			// Messages go to HWND_BROADCAST, so every top-level window receives them. A zero
 			// result is reported as failure.
-			int ret = cd_functions.SendMessage(HWND_BROADCAST, msgId, handle.AddrOfPinnedObject(), 1);
+			int ret = SendMessage(HWND_BROADCAST, msgId, handle.AddrOfPinnedObject(), 1);
 			handle.Free();
 			if (ret == 0)
 			{
@@ -72,7 +72,7 @@ namespace MgrPlusPlugin
 			{
 				// Each call continues searching after the previous window. A result of 0 ends the
 				// loop.
-				window = cd_functions.FindWindowEx(0, window, "MsnMsgrUIManager", null);
+				window = FindWindowEx(0, window, "MsnMsgrUIManager", null);
 				if (window > 0)
 					SendMessageEx(window, WM_COPYDATA, 0, ptr);
 			} while (window != 0);
