@@ -83,8 +83,7 @@ namespace MgrPlusPlugin
 				switch(attrName)
 				{
 					case "EventDate":
-						DateTime setDate = new DateTime();
-						setDate = PickerCalendar.Value;
+						DateTime setDate = PickerCalendar.Value;
 						// Dates are stored as space-separated numbers, "year month day" (for
 						// example "2005 12 20"). Times are stored as "hour minute second".
 						// GetConfig has to read the same layout.
@@ -92,8 +91,7 @@ namespace MgrPlusPlugin
 						break;
 
 					case "EventTime":
-						DateTime setTime = new DateTime();
-						setTime = PickerTime.Value;
+						DateTime setTime = PickerTime.Value;
 						attrValue = setTime.Hour + " " + setTime.Minute + " " + setTime.Second;
 						break;
 
@@ -346,8 +344,7 @@ namespace MgrPlusPlugin
 		{
 			// The result is negative once endDate has passed. SetNewDisplayName relies on that
 			// sign for %H and %D.
-			TimeSpan tsSpan = endDate.Subtract( startDate );
-			return tsSpan;
+			return endDate.Subtract( startDate );
 		}
 		private void SetNewDisplayName()
 		{
