@@ -438,31 +438,29 @@ namespace MgrPlusPlugin
 			{
 				foreach (Process proc in requiredProcess)
 				{
+					// An entry matches only when one of its processes owns the foreground
+					// window. A listed program running in the background does not count.
+					if (proc.MainWindowHandle.ToInt32() == wndHandle)
 					{
-						// An entry matches only when one of its processes owns the foreground
-						// window. A listed program running in the background does not count.
-						if (proc.MainWindowHandle.ToInt32() == wndHandle)
+						// The message is sent only when the matched entry differs from the
+						// last one set, so it is not re-sent every tick. While the same entry
+						// stays matched, %s keeps the title from when it was first set.
+						if (PerMsgName != 
+							SubNode.Attributes.GetNamedItem("name").Value)
 						{
-							// The message is sent only when the matched entry differs from the
-							// last one set, so it is not re-sent every tick. While the same entry
-							// stays matched, %s keeps the title from when it was first set.
-							if (PerMsgName != 
-								SubNode.Attributes.GetNamedItem("name").Value)
-							{
-								
-								string newPM;
-								newPM = SubNode.Attributes.GetNamedItem("message").Value;
-								if (newPM.IndexOf("%s") > -1)
-									newPM = newPM.Replace("%s", title.ToString());
+							
+							string newPM;
+							newPM = SubNode.Attributes.GetNamedItem("message").Value;
+							if (newPM.IndexOf("%s") > -1)
+								newPM = newPM.Replace("%s", title.ToString());
 
-								cdFnc.SetPersonalMessage(
-									SubNode.Attributes.GetNamedItem("icon").Value, newPM);
-								PerMsgName = SubNode.Attributes.GetNamedItem("name").Value;
-							}
-							IsPerMsgChanged = true;
-							bFound = true;
-							break;
+							cdFnc.SetPersonalMessage(
+								SubNode.Attributes.GetNamedItem("icon").Value, newPM);
+							PerMsgName = SubNode.Attributes.GetNamedItem("name").Value;
 						}
+						IsPerMsgChanged = true;
+						bFound = true;
+						break;
 					}
 				}
 				
